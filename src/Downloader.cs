@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -18,9 +19,9 @@ namespace DownloaderAppUpdater
         private static readonly string currentName = Assembly.GetExecutingAssembly().GetName().Name;
         private static readonly string currentVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString(2);
         private static readonly string currentFullNameAndVersion = $"{currentName}-{currentVersion}";
-        private static readonly string site = "github.com";
-        private static readonly string repository = "https://github.com/sample-owner/newrep/";
-        private static readonly string repositoryAPI = @"https://api.github.com/repos/sample-owner/newrep";
+        private static readonly string site = ConfigurationManager.AppSettings["site"];
+        private static readonly string repository = ConfigurationManager.AppSettings["repository"];
+        private static readonly string repositoryAPI = ConfigurationManager.AppSettings["repositoryAPI"];
 
         public async Task ClickHandlerAsync()
         {

@@ -14,6 +14,7 @@ namespace DownloaderAppUpdater
     internal class Downloader
     {
         private readonly ContextMenuStrip contextMenuStripVersions = new ContextMenuStrip();
+        private ToolStripItemClickedEventHandler versionClicked;
         private static readonly string exeName = AppDomain.CurrentDomain.FriendlyName;
         private static readonly string exePath = Assembly.GetEntryAssembly().Location;
         private static readonly string currentName = Assembly.GetExecutingAssembly().GetName().Name;
@@ -71,7 +72,8 @@ namespace DownloaderAppUpdater
                                 }
                             }
                         }
-                        contextMenuStripVersions.ItemClicked += async (sender, e) =>
+                        contextMenuStripVersions.ItemClicked -= versionClicked;
+                        contextMenuStripVersions.ItemClicked += versionClicked = async (sender, e) =>
                         {
                             // Получить имя элемента, который был нажат
                             string versionName = e.ClickedItem.Text;

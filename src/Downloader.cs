@@ -75,11 +75,20 @@ namespace DownloaderAppUpdater
                         contextMenuStripVersions.ItemClicked -= versionClicked;
                         contextMenuStripVersions.ItemClicked += versionClicked = async (sender, e) =>
                         {
-                            // Получить имя элемента, который был нажат
-                            string versionName = e.ClickedItem.Text;
-                            webClient.DownloadFile($"{repository}/blob/{versionName}/{currentName}.exe", "new.exe");
-                            // Необходимо для замены exe файла программы на новый.
-                            Cmd("taskkill /f /im \"" + exeName + "\" && timeout /t 1 && del \"" + exePath + "\" && ren new.exe \"" + exeName + "\" && \"" + exePath + "\"");
+                            try
+                            {
+                                // Получить имя элемента, который был нажат
+                                string versionName = e.ClickedItem.Text;
+                                webClient.DownloadFile($"{repository}/blob/{versionName}/{currentName}.exe", "new.exe");
+                                // Необходимо для замены exe файла программы на новый.
+                                Cmd("taskkill /f /im \"" + exeName + "\" && timeout /t 1 && del \"" + exePath + "\" && ren new.exe \"" + exeName + "\" && \"" + exePath + "\"");
+                            }
+                            catch (WebException ex)
+                            {
+                                MessageBox.Show("Error: " + ex.Message, "Error",
+                                MessageBoxButtons.OK,
+                                MessageBoxIcon.Error);
+                            }
                         };
                         contextMenuStripVersions.Show(Control.MousePosition);
                     }

@@ -50,7 +50,6 @@ namespace DownloaderAppUpdater
                         }
                         if (menuItemCount > 0)
                         {
-                            int currentVersionIndex = -1;
                             if (menuItemCount == 1)
                             {
                                 contextMenuStripVersions.Items[0].Image = Resources.newVersion;
@@ -66,8 +65,7 @@ namespace DownloaderAppUpdater
                             {
                                 if (contextMenuStripVersions.Items[i].Text == currentFullNameAndVersion)
                                 {
-                                    currentVersionIndex = i;
-                                    contextMenuStripVersions.Items[currentVersionIndex].Image = Resources.currentVersion;
+                                    contextMenuStripVersions.Items[i].Image = Resources.currentVersion;
                                     break;
                                 }
                             }
